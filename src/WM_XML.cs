@@ -457,7 +457,7 @@ namespace copyData
                                 {
                                     if (ht[((Control)sender).Name + "_parameters"] != null)
                                     {
-                                        object[] parameters = (Object[])ht[((Control)sender).Name + "_parameters"];
+                                        object[] parameters = (Object[])((Object[])ht[((Control)sender).Name + "_parameters"]).Clone();
                                         if (parameters != null)
                                         {
                                             // The method is invoked only when the configured
@@ -474,7 +474,7 @@ namespace copyData
                                                     // A parameter of the form "ht:_key" is replaced by
                                                     // the value stored under "key" in ht, the same table
                                                     // that holds event settings and returned values
-                                                    // keyed "sender_key". Here ht is read, while the
+                                                    // keyed "Name_key" of the sender. Here ht is read, while the
                                                     // headClass branch reads htInfoXML instead.
                                                     if (parameters[i].ToString().IndexOf("ht:_") >= 0)
                                                     {
@@ -492,10 +492,8 @@ namespace copyData
                                                         // direct children of serializeCtr, so controls
                                                         // nested in a parent cannot be referenced this way.
                                                         int j = getControlIndex(serializeCtr, parameters[i].ToString().Remove(parameters[i].ToString().IndexOf(" "), parameters[i].ToString().Length - parameters[i].ToString().IndexOf(" ")).Replace("contr:_", ""));
-                                                        // The resolved value overwrites the entry in the
-                                                        // array stored in ht. After the first event the
-                                                        // marker text is gone, so later events reuse that
-                                                        // first value and no longer resolve it again.
+                                                        // The resolved value goes into a copy of the array
+                                                        // stored in ht, so every event resolves it anew.
                                                         parameters[i] = GetPropertyValue(parameters[i].ToString().Remove(0, parameters[i].ToString().IndexOf("prop:_")).Replace("prop:_", ""), serializeCtr.Controls[j]);
 
                                                     }
@@ -546,7 +544,7 @@ namespace copyData
                         {
                             if (ht[((Control)sender).Name + "_parameters"] != null)
                             {
-                                object[] parameters = (Object[])ht[((Control)sender).Name + "_parameters"];
+                                object[] parameters = (Object[])((Object[])ht[((Control)sender).Name + "_parameters"]).Clone();
                                 if (parameters != null)
                                 {
                                     if (srt2.Length != parameters.Length)
@@ -593,7 +591,7 @@ namespace copyData
         /// Calls the method named by the control's backFunctionName on the same instance. It
         /// expects a Hashtable of results with string keys. Every result is copied into htInfoXML,
         /// added or overwritten. Results listed in the control's retValue/target pairs are also
-        /// written to the Text of the target control and into ht under "sender_key".
+        /// written to the Text of the target control and into ht under "Name_key" of the sender.
         /// </summary>
         static void PobierzWartosciZwracane(Type t, MemberInfo[] MymembeM, MethodInfo[] methodJ, object obj, object sender)
         {
@@ -651,10 +649,9 @@ namespace copyData
                                     {
                                         int j = getControlIndex(serializeCtr.Controls[k], ctrName);
                                         if (j > -1) SetDisplyDetails(serializeCtr.Controls[k].Controls[j], "Text", hfGlos[key].ToString());
-                                        // The key is built from sender.ToString(), which is the
-                                        // control's type and text, not its Name. It can differ
-                                        // from the Name-based keys used elsewhere in ht.
-                                        ht[sender + "_" + key] = hfGlos[key];
+                                        // The key is built from the sender's Name, like the
+                                        // other keys of ht, so "ht:_name_key" reads it back.
+                                        ht[((Control)sender).Name + "_" + key] = hfGlos[key];
                                     }
                                 }
                                 else
@@ -663,7 +660,7 @@ namespace copyData
                                     if (j > -1)
                                     {
                                         SetDisplyDetails(serializeCtr.Controls[j], "Text", hfGlos[key].ToString());
-                                        ht[sender + "_" + key] = hfGlos[key];
+                                        ht[((Control)sender).Name + "_" + key] = hfGlos[key];
                                     }
                                 }
 
@@ -722,7 +719,7 @@ namespace copyData
                                 {
                                     if (ht[((Control)sender).Name + "_parameters"] != null)
                                     {
-                                        object[] parameters = (Object[])ht[((Control)sender).Name + "_parameters"];
+                                        object[] parameters = (Object[])((Object[])ht[((Control)sender).Name + "_parameters"]).Clone();
                                         if (parameters != null)
                                         {
 
@@ -795,7 +792,7 @@ namespace copyData
                         {
                             if (ht[((Control)sender).Name + "_parameters"] != null)
                             {
-                                object[] parameters = (Object[])ht[((Control)sender).Name + "_parameters"];
+                                object[] parameters = (Object[])((Object[])ht[((Control)sender).Name + "_parameters"]).Clone();
                                 if (parameters != null)
                                 {
                                     if (srt2.Length != parameters.Length)
@@ -1014,7 +1011,7 @@ namespace copyData
                                 {
                                     if (ht[((Control)sender).Name + "_parameters"] != null)
                                     {
-                                        object[] parameters = (Object[])ht[((Control)sender).Name + "_parameters"];
+                                        object[] parameters = (Object[])((Object[])ht[((Control)sender).Name + "_parameters"]).Clone();
                                         if (parameters != null)
                                         {
 
@@ -1083,7 +1080,7 @@ namespace copyData
                         {
                             if (ht[((Control)sender).Name + "_parameters"] != null)
                             {
-                                object[] parameters = (Object[])ht[((Control)sender).Name + "_parameters"];
+                                object[] parameters = (Object[])((Object[])ht[((Control)sender).Name + "_parameters"]).Clone();
                                 if (parameters != null)
                                 {
                                     if (srt2.Length != parameters.Length)
