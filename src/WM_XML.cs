@@ -474,8 +474,8 @@ namespace copyData
                                                     // A parameter of the form "ht:_key" is replaced by
                                                     // the value stored under "key" in ht, the same table
                                                     // that holds event settings and returned values
-                                                    // keyed "Name_key" of the sender. Here ht is read, while the
-                                                    // headClass branch reads htInfoXML instead.
+                                                    // keyed "Name_key" of the sender. Here ht is read,
+                                                    // while the headClass branch reads htInfoXML instead.
                                                     if (parameters[i].ToString().IndexOf("ht:_") >= 0)
                                                     {
                                                         parameters[i] = ht[parameters[i].ToString().Replace("ht:_", "")];
