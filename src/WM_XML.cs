@@ -476,11 +476,11 @@ namespace copyData
                                                     // that holds event settings and returned values
                                                     // keyed "Name_key" of the sender. Here ht is read,
                                                     // while the headClass branch reads htInfoXML instead.
-                                                    if (parameters[i].ToString().IndexOf("ht:_") >= 0)
+                                                    if (Convert.ToString(parameters[i]).IndexOf("ht:_") >= 0)
                                                     {
                                                         parameters[i] = ht[parameters[i].ToString().Replace("ht:_", "")];
                                                     }
-                                                    if (parameters[i].ToString().IndexOf("contr:_") >= 0)
+                                                    if (Convert.ToString(parameters[i]).IndexOf("contr:_") >= 0)
                                                     {
                                                         // A parameter of the form "contr:_name prop:_Prop"
                                                         // reads property Prop of the top-level control named
@@ -554,14 +554,14 @@ namespace copyData
                                     {
                                         for (int i = 0; i < parameters.Length; i++)
                                         {
-                                            if (parameters[i].ToString().IndexOf("ht:_") >= 0)
+                                            if (Convert.ToString(parameters[i]).IndexOf("ht:_") >= 0)
                                             {
                                                 // In the headClass branch, "ht:_" parameters are
                                                 // read from htInfoXML, the table shared with the
                                                 // host, not from ht.
                                                 parameters[i] = htInfoXML[parameters[i].ToString().Replace("ht:_", "")];
                                             }
-                                            if (parameters[i].ToString().IndexOf("contr:_") >= 0)
+                                            if (Convert.ToString(parameters[i]).IndexOf("contr:_") >= 0)
                                             {
                                                 int j = getControlIndex(serializeCtr, parameters[i].ToString().Remove(parameters[i].ToString().IndexOf(" "), parameters[i].ToString().Length - parameters[i].ToString().IndexOf(" ")).Replace("contr:_", ""));
                                                 parameters[i] = GetPropertyValue(parameters[i].ToString().Remove(0, parameters[i].ToString().IndexOf("prop:_")).Replace("prop:_", ""), serializeCtr.Controls[j]);
@@ -730,11 +730,11 @@ namespace copyData
                                             {
                                                 for (int i = 0; i < parameters.Length; i++)
                                                 {
-                                                    if (parameters[i].ToString().IndexOf("ht:_") >= 0)
+                                                    if (Convert.ToString(parameters[i]).IndexOf("ht:_") >= 0)
                                                     {
                                                         parameters[i] = ht[parameters[i].ToString().Replace("ht:_", "")];
                                                     }
-                                                    if (parameters[i].ToString().IndexOf("contr:_") >= 0)
+                                                    if (Convert.ToString(parameters[i]).IndexOf("contr:_") >= 0)
                                                     {
                                                         int j = getControlIndex(serializeCtr, parameters[i].ToString().Remove(parameters[i].ToString().IndexOf(" "), parameters[i].ToString().Length - parameters[i].ToString().IndexOf(" ")).Replace("contr:_", ""));
                                                         parameters[i] = GetPropertyValue(parameters[i].ToString().Remove(0, parameters[i].ToString().IndexOf("prop:_")).Replace("prop:_", ""), serializeCtr.Controls[j]);
@@ -802,11 +802,11 @@ namespace copyData
                                     {
                                         for (int i = 0; i < parameters.Length; i++)
                                         {
-                                            if (parameters[i].ToString().IndexOf("ht:_") >= 0)
+                                            if (Convert.ToString(parameters[i]).IndexOf("ht:_") >= 0)
                                             {
                                                 parameters[i] = htInfoXML[parameters[i].ToString().Replace("ht:_", "")];
                                             }
-                                            if (parameters[i].ToString().IndexOf("contr:_") >= 0)
+                                            if (Convert.ToString(parameters[i]).IndexOf("contr:_") >= 0)
                                             {
                                                 int j = getControlIndex(serializeCtr, parameters[i].ToString().Remove(parameters[i].ToString().IndexOf(" "), parameters[i].ToString().Length - parameters[i].ToString().IndexOf(" ")).Replace("contr:_", ""));
                                                 parameters[i] = GetPropertyValue(parameters[i].ToString().Remove(0, parameters[i].ToString().IndexOf("prop:_")).Replace("prop:_", ""), serializeCtr.Controls[j]);
@@ -1022,11 +1022,11 @@ namespace copyData
                                             {
                                                 for (int i = 0; i < parameters.Length; i++)
                                                 {
-                                                    if (parameters[i].ToString().IndexOf("ht:_") >= 0)
+                                                    if (Convert.ToString(parameters[i]).IndexOf("ht:_") >= 0)
                                                     {
                                                         parameters[i] = ht[parameters[i].ToString().Replace("ht:_", "")];
                                                     }
-                                                    if (parameters[i].ToString().IndexOf("contr:_") >= 0)
+                                                    if (Convert.ToString(parameters[i]).IndexOf("contr:_") >= 0)
                                                     {
                                                         int j = getControlIndex(serializeCtr, parameters[i].ToString().Remove(parameters[i].ToString().IndexOf(" "), parameters[i].ToString().Length - parameters[i].ToString().IndexOf(" ")).Replace("contr:_", ""));
                                                         parameters[i] = GetPropertyValue(parameters[i].ToString().Remove(0, parameters[i].ToString().IndexOf("prop:_")).Replace("prop:_", ""), serializeCtr.Controls[j]);
@@ -1090,11 +1090,11 @@ namespace copyData
                                     {
                                         for (int i = 0; i < parameters.Length; i++)
                                         {
-                                            if (parameters[i].ToString().IndexOf("ht:_") >= 0)
+                                            if (Convert.ToString(parameters[i]).IndexOf("ht:_") >= 0)
                                             {
                                                 parameters[i] = htInfoXML[parameters[i].ToString().Replace("ht:_", "")];
                                             }
-                                            if (parameters[i].ToString().IndexOf("contr:_") >= 0)
+                                            if (Convert.ToString(parameters[i]).IndexOf("contr:_") >= 0)
                                             {
                                                 int j = getControlIndex(serializeCtr, parameters[i].ToString().Remove(parameters[i].ToString().IndexOf(" "), parameters[i].ToString().Length - parameters[i].ToString().IndexOf(" ")).Replace("contr:_", ""));
                                                 parameters[i] = GetPropertyValue(parameters[i].ToString().Remove(0, parameters[i].ToString().IndexOf("prop:_")).Replace("prop:_", ""), serializeCtr.Controls[j]);

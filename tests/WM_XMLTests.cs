@@ -166,15 +166,17 @@ namespace copyData.Tests
             WM_XML.ht["b"] = "wrong table";
             Read("<TextBox name=\"txtA\"><Name>txtA</Name><Text>12</Text></TextBox>"
                 + "<Button name=\"btnHost\"><Name>btnHost</Name><EventClick functionName=\"Add\" parameterCount=\"2\" parameter1=\"contr:_txtA prop:_Text\" parameter2=\"ht:_b\"/></Button>"
-                + "<Button name=\"btnWrongCount\"><Name>btnWrongCount</Name><EventClick functionName=\"Add\" parameterCount=\"1\" parameter1=\"x\"/></Button>");
+                + "<Button name=\"btnWrongCount\"><Name>btnWrongCount</Name><EventClick functionName=\"Add\" parameterCount=\"1\" parameter1=\"x\"/></Button>"
+                + "<Button name=\"btnMissing\"><Name>btnMissing</Name><EventClick functionName=\"Add\" parameterCount=\"2\" parameter1=\"ht:_missing\"/></Button>");
 
             Fire(Find("btnHost"), "OnClick", EventArgs.Empty);
             Find("txtA").Text = "99";
             htInfo["b"] = "31";
             Fire(Find("btnHost"), "OnClick", EventArgs.Empty);
             Fire(Find("btnWrongCount"), "OnClick", EventArgs.Empty);
+            Fire(Find("btnMissing"), "OnClick", EventArgs.Empty);
 
-            Assert.Equal(new object[] { "12+30", "99+31" }, host.Calls);
+            Assert.Equal(new object[] { "12+30", "99+31", "+" }, host.Calls);
         }
 
         [Fact]
