@@ -80,14 +80,20 @@ namespace copyData
            
             Control control=null;
 
-            // The reader is closed after loading. A missing or malformed file throws here before
-            // any control changes.
+            // The reader is closed after loading, also when it throws. A missing or malformed file
+            // throws here before any control changes.
             XmlTextReader txtReader = new XmlTextReader(fileName);
             txtReader.WhitespaceHandling = WhitespaceHandling.None;
 
             XmlDocument pizza = new XmlDocument();
-            pizza.Load(txtReader);
-            txtReader.Close();
+            try
+            {
+                pizza.Load(txtReader);
+            }
+            finally
+            {
+                txtReader.Close();
+            }
 
             XmlNode root = pizza.DocumentElement;
 
@@ -346,10 +352,11 @@ namespace copyData
                                                 // Image paths are relative to the folder of the
                                                 // executing assembly. The file is converted through
                                                 // an HBITMAP, so the resulting Image is not tied to
-                                                // the file. The Bitmap itself is not disposed.
+                                                // the file, and the Bitmap is disposed.
                                                 String PathFileBitmap = System.IO.Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName), value);
                                                 Bitmap bitmap = new Bitmap(PathFileBitmap);
                                                 Image image = Image.FromHbitmap(bitmap.GetHbitmap());
+                                                bitmap.Dispose();
                                                 SetDisplyDetails(ctr, s, image);
                                             }
                                             else if (s == "PressedImageValue")
@@ -357,6 +364,7 @@ namespace copyData
                                                 String PathFileBitmap = System.IO.Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName), value);
                                                 Bitmap bitmap = new Bitmap(PathFileBitmap);
                                                 Image image = Image.FromHbitmap(bitmap.GetHbitmap());
+                                                bitmap.Dispose();
                                                 SetDisplyDetails(ctr, s, image);
                                             }
                                             else if (s == "Image")
@@ -364,16 +372,24 @@ namespace copyData
                                                 String PathFileBitmap = System.IO.Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName), value);
                                                 Bitmap bitmap = new Bitmap(PathFileBitmap);
                                                 Image image = Image.FromHbitmap(bitmap.GetHbitmap());
+                                                bitmap.Dispose();
                                                 SetDisplyDetails(ctr, s, image);
                                             }
                                             else if (s == "ButtonIcon")
                                             {
                                                 // The icon is read from the assembly folder. The
-                                                // stream is closed after the property is set.
+                                                // stream is closed after the property is set, also
+                                                // when the icon cannot be read.
                                                 FileStream FileImg = new FileStream(System.IO.Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName), value), FileMode.Open);
-                                                Icon img = new Icon(FileImg);
-                                                SetDisplyDetails(ctr, s, img);
-                                                FileImg.Close();
+                                                try
+                                                {
+                                                    Icon img = new Icon(FileImg);
+                                                    SetDisplyDetails(ctr, s, img);
+                                                }
+                                                finally
+                                                {
+                                                    FileImg.Close();
+                                                }
                                             }
                                             else
                                             {
@@ -623,9 +639,9 @@ namespace copyData
                         {
                             string key = (string)i.Current;
 
-                            // Keys whose stored value is null are re-added with Add. If such a key
-                            // is already present, Add throws.
-                            if (htInfoXML[key] != null) htInfoXML[key] = hfGlos[key];
+                            // A key already present is overwritten, even when its value is null;
+                            // any other key is added.
+                            if (htInfoXML.ContainsKey(key)) htInfoXML[key] = hfGlos[key];
                             else htInfoXML.Add(key, hfGlos[key]);
                         }
 
@@ -969,6 +985,8 @@ namespace copyData
             MemoryStream mStream = new MemoryStream(byteArrayIn);
             Bitmap bitmap = new Bitmap(mStream);
             Image returnImage = Image.FromHbitmap(bitmap.GetHbitmap());
+            bitmap.Dispose();
+            mStream.Close();
             return returnImage;
         }
 
