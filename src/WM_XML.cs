@@ -85,17 +85,17 @@ namespace copyData
             XmlTextReader txtReader = new XmlTextReader(fileName);
             txtReader.WhitespaceHandling = WhitespaceHandling.None;
 
-            XmlDocument pizza = new XmlDocument();
+            XmlDocument xmlDocument = new XmlDocument();
             try
             {
-                pizza.Load(txtReader);
+                xmlDocument.Load(txtReader);
             }
             finally
             {
                 txtReader.Close();
             }
 
-            XmlNode root = pizza.DocumentElement;
+            XmlNode root = xmlDocument.DocumentElement;
 
             if (root.HasChildNodes)
             {
@@ -128,7 +128,7 @@ namespace copyData
                                     {
                                         if (attr.Name == "name")
                                         {
-                                            bool tenczepar = false;
+                                            bool parentFound = false;
                                             foreach (XmlNode attr1 in atrybuty)
                                             {
                                                 if (attr1.Name == "parent")
@@ -146,18 +146,18 @@ namespace copyData
                                                         if (j > -1)
                                                         {
                                                             ctr = serializeCtr.Controls[i].Controls[j];
-                                                            tenczepar = true;
+                                                            parentFound = true;
                                                         }
                                                         else
                                                         {
                                                             ctr = Create(xp.Name, serializeCtr.Controls[i]);
-                                                            tenczepar = true;
+                                                            parentFound = true;
                                                         }
                                                     }
                                                 }
 
                                             }
-                                            if (!tenczepar)
+                                            if (!parentFound)
                                             {
                                                 String name = attr.Value;
 
@@ -446,27 +446,27 @@ namespace copyData
                     object obj = Activator.CreateInstance(t);
 
                     Type Gtype = assemblyDLLGlosowanie.GetType(ht[((Control)sender).Name + "_className"].ToString());
-                    MethodInfo[] methodJ = null;
-                    MemberInfo[] MymembeM = null;
+                    MethodInfo[] methods = null;
+                    MemberInfo[] members = null;
 
-                    methodJ = Gtype.GetMethods();
-                    MymembeM = Gtype.GetMembers();
+                    methods = Gtype.GetMethods();
+                    members = Gtype.GetMembers();
 
                     if (ht[((Control)sender).Name + "_functionName"] != null)
                     {
-                        foreach (MethodInfo methodI in methodJ)
+                        foreach (MethodInfo method in methods)
                         {
                             // Every public method with this name is tried, including instance and
                             // inherited ones. With overloads, each overload whose parameter count
                             // matches is invoked in turn.
-                            if (methodI.Name == ht[((Control)sender).Name + "_functionName"].ToString())
+                            if (method.Name == ht[((Control)sender).Name + "_functionName"].ToString())
                             {
-                                ParameterInfo[] srt2 = methodI.GetParameters();
+                                ParameterInfo[] methodParameters = method.GetParameters();
 
-                                if (srt2.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
+                                if (methodParameters.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
                                 {
-                                    methodI.Invoke(obj, new object[0]);
-                                    PobierzWartosciZwracane(Gtype, MymembeM, methodJ, obj, sender);
+                                    method.Invoke(obj, new object[0]);
+                                    PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
 
                                 }
                                 else
@@ -480,7 +480,7 @@ namespace copyData
                                             // parameter count equals the method's parameter count.
                                             // On a mismatch nothing is called and nothing is
                                             // reported.
-                                            if (srt2.Length != parameters.Length)
+                                            if (methodParameters.Length != parameters.Length)
                                             {
                                             }
                                             else
@@ -514,8 +514,8 @@ namespace copyData
 
                                                     }
                                                 }
-                                                methodI.Invoke(obj, parameters);
-                                                PobierzWartosciZwracane(Gtype, MymembeM, methodJ, obj, sender);
+                                                method.Invoke(obj, parameters);
+                                                PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
                                             }
                                         }
                                         else
@@ -550,9 +550,9 @@ namespace copyData
                     MethodInfo method = Gtype.GetMethod(ht[((Control)sender).Name + "_functionName"].ToString());
                     if (method != null)
                     {
-                        ParameterInfo[] srt2 = method.GetParameters();
+                        ParameterInfo[] methodParameters = method.GetParameters();
 
-                        if (srt2.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
+                        if (methodParameters.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
                         {
                             method.Invoke(headClass, new object[0]);
                         }
@@ -563,7 +563,7 @@ namespace copyData
                                 object[] parameters = (Object[])((Object[])ht[((Control)sender).Name + "_parameters"]).Clone();
                                 if (parameters != null)
                                 {
-                                    if (srt2.Length != parameters.Length)
+                                    if (methodParameters.Length != parameters.Length)
                                     {
                                     }
                                     else
@@ -609,20 +609,20 @@ namespace copyData
         /// added or overwritten. Results listed in the control's retValue/target pairs are also
         /// written to the Text of the target control and into ht under "Name_key" of the sender.
         /// </summary>
-        static void PobierzWartosciZwracane(Type t, MemberInfo[] MymembeM, MethodInfo[] methodJ, object obj, object sender)
+        static void PobierzWartosciZwracane(Type t, MemberInfo[] members, MethodInfo[] methods, object obj, object sender)
         {
 
-            MymembeM = t.GetMembers();
-            foreach (MethodInfo methodI in methodJ)
+            members = t.GetMembers();
+            foreach (MethodInfo method in methods)
             {
                 //pobieranie wartosci z funkcji ze zwracaniem
                 if (ht[((Control)sender).Name + "_backFunctionName"] != null)
                 {
-                    if (methodI.Name == ht[((Control)sender).Name + "_backFunctionName"].ToString())
+                    if (method.Name == ht[((Control)sender).Name + "_backFunctionName"].ToString())
                     {
                         // The back function must take no parameters and return a Hashtable. A null
                         // result throws when its keys are read.
-                        Hashtable hfGlos = (Hashtable)methodI.Invoke(obj, new object[0]);
+                        Hashtable hfGlos = (Hashtable)method.Invoke(obj, new object[0]);
                         // The control needs an Event element, so that _retValTar was stored during
                         // reading. Otherwise htQuest is null and reading its keys throws.
                         Hashtable htQuest = (Hashtable)ht[((Control)sender).Name + "_retValTar"];
@@ -657,10 +657,10 @@ namespace copyData
                                 // written as a string into the Text property.
                                 if (htQuest[key].ToString().IndexOf(".") > 0)
                                 {
-                                    string katName = htQuest[key].ToString().Remove(htQuest[key].ToString().IndexOf("."), htQuest[key].ToString().Length - htQuest[key].ToString().IndexOf("."));
+                                    string parentName = htQuest[key].ToString().Remove(htQuest[key].ToString().IndexOf("."), htQuest[key].ToString().Length - htQuest[key].ToString().IndexOf("."));
                                     string ctrName = htQuest[key].ToString().Remove(0, htQuest[key].ToString().IndexOf(".") + 1);
 
-                                    int k = getControlIndex(serializeCtr, katName);
+                                    int k = getControlIndex(serializeCtr, parentName);
                                     if (k > -1)
                                     {
                                         int j = getControlIndex(serializeCtr.Controls[k], ctrName);
@@ -711,24 +711,24 @@ namespace copyData
                     object obj = Activator.CreateInstance(t);
 
                     Type Gtype = assemblyDLLGlosowanie.GetType(ht[((Control)sender).Name + "_className"].ToString());
-                    MethodInfo[] methodJ = null;
-                    MemberInfo[] MymembeM = null;
+                    MethodInfo[] methods = null;
+                    MemberInfo[] members = null;
 
-                    methodJ = Gtype.GetMethods();
-                    MymembeM = Gtype.GetMembers();
+                    methods = Gtype.GetMethods();
+                    members = Gtype.GetMembers();
 
                     if (ht[((Control)sender).Name + "_functionName"] != null)
                     {
-                        foreach (MethodInfo methodI in methodJ)
+                        foreach (MethodInfo method in methods)
                         {
-                            if (methodI.Name == ht[((Control)sender).Name + "_functionName"].ToString())
+                            if (method.Name == ht[((Control)sender).Name + "_functionName"].ToString())
                             {
-                                ParameterInfo[] srt2 = methodI.GetParameters();
+                                ParameterInfo[] methodParameters = method.GetParameters();
 
-                                if (srt2.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
+                                if (methodParameters.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
                                 {
-                                    methodI.Invoke(obj, new object[0]);
-                                    PobierzWartosciZwracane(Gtype, MymembeM, methodJ, obj, sender);
+                                    method.Invoke(obj, new object[0]);
+                                    PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
 
                                 }
                                 else
@@ -739,7 +739,7 @@ namespace copyData
                                         if (parameters != null)
                                         {
 
-                                            if (srt2.Length != parameters.Length)
+                                            if (methodParameters.Length != parameters.Length)
                                             {
                                             }
                                             else
@@ -757,8 +757,8 @@ namespace copyData
 
                                                     }
                                                 }
-                                                methodI.Invoke(obj, parameters);
-                                                PobierzWartosciZwracane(Gtype, MymembeM, methodJ, obj, sender);
+                                                method.Invoke(obj, parameters);
+                                                PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
 
                                             }
                                         }
@@ -768,17 +768,17 @@ namespace copyData
                                             // method expects parameters. The raw sender and
                                             // KeyEventArgs are passed, so the target method must
                                             // accept exactly those two arguments.
-                                            methodI.Invoke(obj, new object[] { sender, e });
+                                            method.Invoke(obj, new object[] { sender, e });
 
-                                            PobierzWartosciZwracane(Gtype, MymembeM, methodJ, obj, sender);
+                                            PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
                                         }
                                     }
                                     else
                                     {
-                                        methodI.Invoke(obj, new object[] { sender, e });
+                                        method.Invoke(obj, new object[] { sender, e });
 
 
-                                        PobierzWartosciZwracane(Gtype, MymembeM, methodJ, obj, sender);
+                                        PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
                                     }
                                 }
 
@@ -798,9 +798,9 @@ namespace copyData
                     MethodInfo method = Gtype.GetMethod(ht[((Control)sender).Name + "_functionName"].ToString());
                     if (method != null)
                     {
-                        ParameterInfo[] srt2 = method.GetParameters();
+                        ParameterInfo[] methodParameters = method.GetParameters();
 
-                        if (srt2.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
+                        if (methodParameters.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
                         {
                             method.Invoke(headClass, new object[0]);
                         }
@@ -811,7 +811,7 @@ namespace copyData
                                 object[] parameters = (Object[])((Object[])ht[((Control)sender).Name + "_parameters"]).Clone();
                                 if (parameters != null)
                                 {
-                                    if (srt2.Length != parameters.Length)
+                                    if (methodParameters.Length != parameters.Length)
                                     {
                                     }
                                     else
@@ -963,11 +963,11 @@ namespace copyData
         {
 
             int i = -1;
-            for (int parametr = 0; parametr < control.Controls.Count; parametr++)
+            for (int index = 0; index < control.Controls.Count; index++)
             {
-                if (control.Controls[parametr].Name == name)
+                if (control.Controls[index].Name == name)
                 {
-                    i = parametr;
+                    i = index;
                     break;
                 }
             }
@@ -1005,24 +1005,24 @@ namespace copyData
                     object obj = Activator.CreateInstance(t);
 
                     Type Gtype = assemblyDLLGlosowanie.GetType(ht[((Control)sender).Name + "_className"].ToString());
-                    MethodInfo[] methodJ = null;
-                    MemberInfo[] MymembeM = null;
+                    MethodInfo[] methods = null;
+                    MemberInfo[] members = null;
 
-                    methodJ = Gtype.GetMethods();
-                    MymembeM = Gtype.GetMembers();
+                    methods = Gtype.GetMethods();
+                    members = Gtype.GetMembers();
 
                     if (ht[((Control)sender).Name + "_functionName"] != null)
                     {
-                        foreach (MethodInfo methodI in methodJ)
+                        foreach (MethodInfo method in methods)
                         {
-                            if (methodI.Name == ht[((Control)sender).Name + "_functionName"].ToString())
+                            if (method.Name == ht[((Control)sender).Name + "_functionName"].ToString())
                             {
-                                ParameterInfo[] srt2 = methodI.GetParameters();
+                                ParameterInfo[] methodParameters = method.GetParameters();
 
-                                if (srt2.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
+                                if (methodParameters.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
                                 {
-                                    methodI.Invoke(obj, new object[0]);
-                                    PobierzWartosciZwracane(Gtype, MymembeM, methodJ, obj, sender);
+                                    method.Invoke(obj, new object[0]);
+                                    PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
 
                                 }
                                 else
@@ -1033,7 +1033,7 @@ namespace copyData
                                         if (parameters != null)
                                         {
 
-                                            if (srt2.Length != parameters.Length)
+                                            if (methodParameters.Length != parameters.Length)
                                             {
                                             }
                                             else
@@ -1051,24 +1051,24 @@ namespace copyData
 
                                                     }
                                                 }
-                                                methodI.Invoke(obj, parameters);
-                                                PobierzWartosciZwracane(Gtype, MymembeM, methodJ, obj, sender);
+                                                method.Invoke(obj, parameters);
+                                                PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
 
                                             }
                                         }
                                         else
                                         {
-                                            methodI.Invoke(obj, new object[] { sender, e });
+                                            method.Invoke(obj, new object[] { sender, e });
 
-                                            PobierzWartosciZwracane(Gtype, MymembeM, methodJ, obj, sender);
+                                            PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
                                         }
                                     }
                                     else
                                     {
-                                        methodI.Invoke(obj, new object[] { sender, e });
+                                        method.Invoke(obj, new object[] { sender, e });
 
 
-                                        PobierzWartosciZwracane(Gtype, MymembeM, methodJ, obj, sender);
+                                        PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
                                     }
                                 }
 
@@ -1088,9 +1088,9 @@ namespace copyData
                     MethodInfo method = Gtype.GetMethod(ht[((Control)sender).Name + "_functionName"].ToString());
                     if (method != null)
                     {
-                        ParameterInfo[] srt2 = method.GetParameters();
+                        ParameterInfo[] methodParameters = method.GetParameters();
 
-                        if (srt2.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
+                        if (methodParameters.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
                         {
                             method.Invoke(headClass, new object[0]);
                         }
@@ -1101,7 +1101,7 @@ namespace copyData
                                 object[] parameters = (Object[])((Object[])ht[((Control)sender).Name + "_parameters"]).Clone();
                                 if (parameters != null)
                                 {
-                                    if (srt2.Length != parameters.Length)
+                                    if (methodParameters.Length != parameters.Length)
                                     {
                                     }
                                     else
