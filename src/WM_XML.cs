@@ -202,7 +202,7 @@ namespace copyData
                                                 if (xp1.NodeType == XmlNodeType.Element)
                                                 {
                                                     XmlNamedNodeMap atrybutyEvent = xp1.Attributes;
-                                                    Hashtable htDLLGlosowanie = new Hashtable();
+                                                    Hashtable htRetValTar = new Hashtable();
                                                     string retValue = null;
                                                     string target = null;
 
@@ -236,7 +236,7 @@ namespace copyData
 
                                                         if (retValue != null && target != null)
                                                         {
-                                                            htDLLGlosowanie.Add(retValue, target);
+                                                            htRetValTar.Add(retValue, target);
                                                             target = null;
                                                             retValue = null;
                                                         }
@@ -262,7 +262,7 @@ namespace copyData
                                                             }
                                                         }
                                                     }
-                                                    ht[ctr.Name + "_retValTar"] = htDLLGlosowanie;
+                                                    ht[ctr.Name + "_retValTar"] = htRetValTar;
                                                     ht[ctr.Name + "_parameters"] = parameters;
 
                                                 }
@@ -437,15 +437,15 @@ namespace copyData
                 // The assembly is loaded and a new instance of the class is created on every
                 // event. Any state the class keeps is therefore lost between clicks, and only the
                 // values copied back by PobierzWartosciZwracane remain.
-                Assembly assemblyDLLGlosowanie = Assembly.Load(ht[((Control)sender).Name + "_dllName"].ToString());
+                Assembly assembly = Assembly.Load(ht[((Control)sender).Name + "_dllName"].ToString());
                 if (ht[((Control)sender).Name + "_className"] != null)
                 {
-                    Type t = assemblyDLLGlosowanie.GetType(ht[((Control)sender).Name + "_className"].ToString());
+                    Type t = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
                     // The class needs a public parameterless constructor. GetType returns null for
                     // an unknown class name, and then CreateInstance throws.
                     object obj = Activator.CreateInstance(t);
 
-                    Type Gtype = assemblyDLLGlosowanie.GetType(ht[((Control)sender).Name + "_className"].ToString());
+                    Type Gtype = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
                     MethodInfo[] methods = null;
                     MemberInfo[] members = null;
 
@@ -622,16 +622,16 @@ namespace copyData
                     {
                         // The back function must take no parameters and return a Hashtable. A null
                         // result throws when its keys are read.
-                        Hashtable hfGlos = (Hashtable)method.Invoke(obj, new object[0]);
+                        Hashtable htReturned = (Hashtable)method.Invoke(obj, new object[0]);
                         // The control needs an Event element, so that _retValTar was stored during
-                        // reading. Otherwise htQuest is null and reading its keys throws.
-                        Hashtable htQuest = (Hashtable)ht[((Control)sender).Name + "_retValTar"];
+                        // reading. Otherwise htRetValTar is null and reading its keys throws.
+                        Hashtable htRetValTar = (Hashtable)ht[((Control)sender).Name + "_retValTar"];
 
-                        ICollection ic = htQuest.Keys;
+                        ICollection ic = htRetValTar.Keys;
 
                         IEnumerator ie = ic.GetEnumerator();
 
-                        ICollection kol = hfGlos.Keys;
+                        ICollection kol = htReturned.Keys;
 
                         IEnumerator i = kol.GetEnumerator();
 
@@ -641,42 +641,42 @@ namespace copyData
 
                             // A key already present is overwritten, even when its value is null;
                             // any other key is added.
-                            if (htInfoXML.ContainsKey(key)) htInfoXML[key] = hfGlos[key];
-                            else htInfoXML.Add(key, hfGlos[key]);
+                            if (htInfoXML.ContainsKey(key)) htInfoXML[key] = htReturned[key];
+                            else htInfoXML.Add(key, htReturned[key]);
                         }
 
 
                         while (ie.MoveNext())
                         {
                             string key = (string)ie.Current;
-                            if (hfGlos[key] != null && htQuest[key] != null)
+                            if (htReturned[key] != null && htRetValTar[key] != null)
                             {
                                 // A target "parent.child" names a control nested one level inside
                                 // a top-level control. Example: "pnlMain.txtSum" splits at the
                                 // first dot into "pnlMain" and "txtSum". The value is always
                                 // written as a string into the Text property.
-                                if (htQuest[key].ToString().IndexOf(".") > 0)
+                                if (htRetValTar[key].ToString().IndexOf(".") > 0)
                                 {
-                                    string parentName = htQuest[key].ToString().Remove(htQuest[key].ToString().IndexOf("."), htQuest[key].ToString().Length - htQuest[key].ToString().IndexOf("."));
-                                    string ctrName = htQuest[key].ToString().Remove(0, htQuest[key].ToString().IndexOf(".") + 1);
+                                    string parentName = htRetValTar[key].ToString().Remove(htRetValTar[key].ToString().IndexOf("."), htRetValTar[key].ToString().Length - htRetValTar[key].ToString().IndexOf("."));
+                                    string ctrName = htRetValTar[key].ToString().Remove(0, htRetValTar[key].ToString().IndexOf(".") + 1);
 
                                     int k = getControlIndex(serializeCtr, parentName);
                                     if (k > -1)
                                     {
                                         int j = getControlIndex(serializeCtr.Controls[k], ctrName);
-                                        if (j > -1) SetDisplyDetails(serializeCtr.Controls[k].Controls[j], "Text", hfGlos[key].ToString());
+                                        if (j > -1) SetDisplyDetails(serializeCtr.Controls[k].Controls[j], "Text", htReturned[key].ToString());
                                         // The key is built from the sender's Name, like the
                                         // other keys of ht, so "ht:_name_key" reads it back.
-                                        ht[((Control)sender).Name + "_" + key] = hfGlos[key];
+                                        ht[((Control)sender).Name + "_" + key] = htReturned[key];
                                     }
                                 }
                                 else
                                 {
-                                    int j = getControlIndex(serializeCtr, htQuest[key].ToString());
+                                    int j = getControlIndex(serializeCtr, htRetValTar[key].ToString());
                                     if (j > -1)
                                     {
-                                        SetDisplyDetails(serializeCtr.Controls[j], "Text", hfGlos[key].ToString());
-                                        ht[((Control)sender).Name + "_" + key] = hfGlos[key];
+                                        SetDisplyDetails(serializeCtr.Controls[j], "Text", htReturned[key].ToString());
+                                        ht[((Control)sender).Name + "_" + key] = htReturned[key];
                                     }
                                 }
 
@@ -704,13 +704,13 @@ namespace copyData
         {
             if (ht[((Control)sender).Name + "_dllName"] != null)
             {
-                Assembly assemblyDLLGlosowanie = Assembly.Load(ht[((Control)sender).Name + "_dllName"].ToString());
+                Assembly assembly = Assembly.Load(ht[((Control)sender).Name + "_dllName"].ToString());
                 if (ht[((Control)sender).Name + "_className"] != null)
                 {
-                    Type t = assemblyDLLGlosowanie.GetType(ht[((Control)sender).Name + "_className"].ToString());
+                    Type t = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
                     object obj = Activator.CreateInstance(t);
 
-                    Type Gtype = assemblyDLLGlosowanie.GetType(ht[((Control)sender).Name + "_className"].ToString());
+                    Type Gtype = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
                     MethodInfo[] methods = null;
                     MemberInfo[] members = null;
 
@@ -998,13 +998,13 @@ namespace copyData
         {
             if (ht[((Control)sender).Name + "_dllName"] != null)
             {
-                Assembly assemblyDLLGlosowanie = Assembly.Load(ht[((Control)sender).Name + "_dllName"].ToString());
+                Assembly assembly = Assembly.Load(ht[((Control)sender).Name + "_dllName"].ToString());
                 if (ht[((Control)sender).Name + "_className"] != null)
                 {
-                    Type t = assemblyDLLGlosowanie.GetType(ht[((Control)sender).Name + "_className"].ToString());
+                    Type t = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
                     object obj = Activator.CreateInstance(t);
 
-                    Type Gtype = assemblyDLLGlosowanie.GetType(ht[((Control)sender).Name + "_className"].ToString());
+                    Type Gtype = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
                     MethodInfo[] methods = null;
                     MemberInfo[] members = null;
 
