@@ -186,11 +186,6 @@ namespace copyData
 
                                             string value = xp1.InnerXml;
 
-                                            string dllName = "";
-                                            string classDllName = "";
-                                            string functionDllName = "";
-                                            string backFunctionName = "";
-
                                             // Any element whose name contains "Event" stores its
                                             // attributes in ht under keys made from the control's
                                             // Name. Each control holds a single set of dllName,
@@ -208,10 +203,8 @@ namespace copyData
 
                                                     object[] parameters = null;
                                                     int i = 0;
-                                                    foreach (object obj in atrybutyEvent)
+                                                    foreach (XmlNode attr in atrybutyEvent)
                                                     {
-
-                                                        XmlNode attr = (XmlNode)obj;
 
                                                         if (attr.Name == "dllName")
                                                         {
@@ -296,10 +289,8 @@ namespace copyData
                                                 {
                                                     XmlNamedNodeMap atrybutyDataGridStyle = xp1.Attributes;
 
-                                                    foreach (object obj in atrybutyDataGridStyle)
+                                                    foreach (XmlNode attr in atrybutyDataGridStyle)
                                                     {
-
-                                                        XmlNode attr = (XmlNode)obj;
 
                                                         if (attr.Name == "MappingName")
                                                         {
@@ -445,12 +436,7 @@ namespace copyData
                     // an unknown class name, and then CreateInstance throws.
                     object obj = Activator.CreateInstance(t);
 
-                    Type Gtype = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
-                    MethodInfo[] methods = null;
-                    MemberInfo[] members = null;
-
-                    methods = Gtype.GetMethods();
-                    members = Gtype.GetMembers();
+                    MethodInfo[] methods = t.GetMethods();
 
                     if (ht[((Control)sender).Name + "_functionName"] != null)
                     {
@@ -466,7 +452,7 @@ namespace copyData
                                 if (methodParameters.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
                                 {
                                     method.Invoke(obj, new object[0]);
-                                    PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
+                                    PobierzWartosciZwracane(methods, obj, sender);
 
                                 }
                                 else
@@ -515,7 +501,7 @@ namespace copyData
                                                     }
                                                 }
                                                 method.Invoke(obj, parameters);
-                                                PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
+                                                PobierzWartosciZwracane(methods, obj, sender);
                                             }
                                         }
                                         else
@@ -543,11 +529,11 @@ namespace copyData
                     // With no dllName configured, the method is looked up on headClass by name.
                     // headClass must be set through ReadFromXML, setClass or HeadClass before any
                     // event fires.
-                    Type Gtype = headClass.GetType();
+                    Type t = headClass.GetType();
 
                     // GetMethod by name alone throws AmbiguousMatchException when headClass has
                     // overloads with that name.
-                    MethodInfo method = Gtype.GetMethod(ht[((Control)sender).Name + "_functionName"].ToString());
+                    MethodInfo method = t.GetMethod(ht[((Control)sender).Name + "_functionName"].ToString());
                     if (method != null)
                     {
                         ParameterInfo[] methodParameters = method.GetParameters();
@@ -592,9 +578,6 @@ namespace copyData
                                 }
                             }
                         }
-
-                        if(method!=null) method = null;
-                        if(Gtype!=null)Gtype = null;
                     }
                     else MessageBox.Show("Brak funkcji o takiej nazwie");
                 }
@@ -609,10 +592,9 @@ namespace copyData
         /// added or overwritten. Results listed in the control's retValue/target pairs are also
         /// written to the Text of the target control and into ht under "Name_key" of the sender.
         /// </summary>
-        static void PobierzWartosciZwracane(Type t, MemberInfo[] members, MethodInfo[] methods, object obj, object sender)
+        static void PobierzWartosciZwracane(MethodInfo[] methods, object obj, object sender)
         {
 
-            members = t.GetMembers();
             foreach (MethodInfo method in methods)
             {
                 //pobieranie wartosci z funkcji ze zwracaniem
@@ -690,8 +672,6 @@ namespace copyData
                 }
 
             }
-
-            if(obj!=null) obj = null;
         }
 
 
@@ -710,12 +690,7 @@ namespace copyData
                     Type t = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
                     object obj = Activator.CreateInstance(t);
 
-                    Type Gtype = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
-                    MethodInfo[] methods = null;
-                    MemberInfo[] members = null;
-
-                    methods = Gtype.GetMethods();
-                    members = Gtype.GetMembers();
+                    MethodInfo[] methods = t.GetMethods();
 
                     if (ht[((Control)sender).Name + "_functionName"] != null)
                     {
@@ -728,7 +703,7 @@ namespace copyData
                                 if (methodParameters.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
                                 {
                                     method.Invoke(obj, new object[0]);
-                                    PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
+                                    PobierzWartosciZwracane(methods, obj, sender);
 
                                 }
                                 else
@@ -758,7 +733,7 @@ namespace copyData
                                                     }
                                                 }
                                                 method.Invoke(obj, parameters);
-                                                PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
+                                                PobierzWartosciZwracane(methods, obj, sender);
 
                                             }
                                         }
@@ -770,7 +745,7 @@ namespace copyData
                                             // accept exactly those two arguments.
                                             method.Invoke(obj, new object[] { sender, e });
 
-                                            PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
+                                            PobierzWartosciZwracane(methods, obj, sender);
                                         }
                                     }
                                     else
@@ -778,7 +753,7 @@ namespace copyData
                                         method.Invoke(obj, new object[] { sender, e });
 
 
-                                        PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
+                                        PobierzWartosciZwracane(methods, obj, sender);
                                     }
                                 }
 
@@ -793,9 +768,9 @@ namespace copyData
             {
                 if (ht[((Control)sender).Name + "_functionName"] != null)
                 {
-                    Type Gtype = headClass.GetType();
+                    Type t = headClass.GetType();
 
-                    MethodInfo method = Gtype.GetMethod(ht[((Control)sender).Name + "_functionName"].ToString());
+                    MethodInfo method = t.GetMethod(ht[((Control)sender).Name + "_functionName"].ToString());
                     if (method != null)
                     {
                         ParameterInfo[] methodParameters = method.GetParameters();
@@ -871,9 +846,7 @@ namespace copyData
         /// <param name="propertyValue">Wartosc wlasciwosci</param>
         public static void SetDisplyDetails(Control control, string propertyName,  object propertyValue)
         {
-            Control ctrl = control;
-            string name = ctrl.Name;
-            System.Type type = ctrl.GetType();
+            System.Type type = control.GetType();
 
             PropertyInfo[] properties = type.GetProperties();
 
@@ -894,12 +867,9 @@ namespace copyData
         /// </summary>
         private static object GetPropertyValue(string propertyName, Control control)
         {
-            Control ctrl = control;
-            string name = ctrl.Name;
-
             object value = null;
 
-            System.Type type = ctrl.GetType();
+            System.Type type = control.GetType();
             PropertyInfo[] properties = type.GetProperties();
 
             foreach (PropertyInfo pr in properties)
@@ -1004,12 +974,7 @@ namespace copyData
                     Type t = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
                     object obj = Activator.CreateInstance(t);
 
-                    Type Gtype = assembly.GetType(ht[((Control)sender).Name + "_className"].ToString());
-                    MethodInfo[] methods = null;
-                    MemberInfo[] members = null;
-
-                    methods = Gtype.GetMethods();
-                    members = Gtype.GetMembers();
+                    MethodInfo[] methods = t.GetMethods();
 
                     if (ht[((Control)sender).Name + "_functionName"] != null)
                     {
@@ -1022,7 +987,7 @@ namespace copyData
                                 if (methodParameters.Length == 0 && ht[((Control)sender).Name + "_parameters"] == null)
                                 {
                                     method.Invoke(obj, new object[0]);
-                                    PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
+                                    PobierzWartosciZwracane(methods, obj, sender);
 
                                 }
                                 else
@@ -1052,7 +1017,7 @@ namespace copyData
                                                     }
                                                 }
                                                 method.Invoke(obj, parameters);
-                                                PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
+                                                PobierzWartosciZwracane(methods, obj, sender);
 
                                             }
                                         }
@@ -1060,7 +1025,7 @@ namespace copyData
                                         {
                                             method.Invoke(obj, new object[] { sender, e });
 
-                                            PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
+                                            PobierzWartosciZwracane(methods, obj, sender);
                                         }
                                     }
                                     else
@@ -1068,7 +1033,7 @@ namespace copyData
                                         method.Invoke(obj, new object[] { sender, e });
 
 
-                                        PobierzWartosciZwracane(Gtype, members, methods, obj, sender);
+                                        PobierzWartosciZwracane(methods, obj, sender);
                                     }
                                 }
 
@@ -1083,9 +1048,9 @@ namespace copyData
             {
                 if (ht[((Control)sender).Name + "_functionName"] != null)
                 {
-                    Type Gtype = headClass.GetType();
+                    Type t = headClass.GetType();
 
-                    MethodInfo method = Gtype.GetMethod(ht[((Control)sender).Name + "_functionName"].ToString());
+                    MethodInfo method = t.GetMethod(ht[((Control)sender).Name + "_functionName"].ToString());
                     if (method != null)
                     {
                         ParameterInfo[] methodParameters = method.GetParameters();
