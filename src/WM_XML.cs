@@ -77,8 +77,6 @@ namespace copyData
             htInfoXML = htInfo;
             className = cN;
             serializeCtr = serializeControl;
-           
-            Control control=null;
 
             // The reader is closed after loading, also when it throws. A missing or malformed file
             // throws here before any control changes.
@@ -170,8 +168,6 @@ namespace copyData
                                         }
                                     }
 
-                                    control = ctr;
-                                                                        
 
                                     // Child elements are applied in document order. Their property
                                     // values therefore overwrite one another, and "Parent" or size
